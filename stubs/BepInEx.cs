@@ -10,7 +10,7 @@ namespace BepInEx
 {
     public class BepInPlugin(string guid, string name, string version) : Attribute
     {
-        public string GUID = guid, Name = name;
+        public string GUID = guid, Name = name, Version = version;
     }
 
     public abstract class BaseUnityPlugin
