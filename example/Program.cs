@@ -8,12 +8,13 @@ using UnityEngine;
 AccessTools.Method(typeof(Plugin), "Awake").Invoke(new Plugin(), null);
 var player = Player.m_localPlayer = new Player { m_rightItem = args.Length > 0 ? args[0] : null, m_leftItem = args.Length > 1 ? args[1] : null };
 Time.deltaTime = 1f / 60;
+var update = AccessTools.Method(typeof(Player), "Update");
 
 void Run(string stretch, bool swimming, float seconds)
 {
     player.m_swimming = swimming;
     for (var i = 0; i < seconds * 60; i++)
-        AccessTools.Method(typeof(Player), "Update").Invoke(player, null);
+        update.Invoke(player, null);
     Console.WriteLine($"{stretch}: right hand {player.GetRightItem() ?? "empty"}, left hand {player.GetLeftItem() ?? "empty"}");
 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using HarmonyLib;
 using KeepWeaponsAfterSwim;
 using UnityEngine;
@@ -11,6 +12,7 @@ public class PluginTests
 {
     private const string ConfigPath = "BepInEx/config/brileza.valheim.keepweaponsafterswim.cfg";
     private static readonly StringWriter LoadLog = new();
+    private static readonly MethodInfo PlayerUpdate = AccessTools.Method(typeof(Player), "Update");
     private readonly Player player = new() { m_rightItem = "Sword", m_leftItem = "Shield" };
 
     static PluginTests()
@@ -35,7 +37,7 @@ public class PluginTests
     {
         player.m_swimming = swimming;
         for (var i = 0; i < count; i++)
-            AccessTools.Method(typeof(Player), "Update").Invoke(player, null);
+            PlayerUpdate.Invoke(player, null);
     }
 
     [Fact]
